@@ -327,11 +327,11 @@ public partial class FrontEnd_OdinSingleInterfaceConfig : System.Web.UI.Page
 
                 if (nvQS["colsep"] != null)
                 {
-                    colsep = nvQS["colsep"].Trim();
+                    colsep = nvQS["colsep"];
                 }
                 if (nvQS["rowsep"] != null)
                 {
-                    rowsep = nvQS["rowsep"].Trim();
+                    rowsep = nvQS["rowsep"];
                 }
 
                 #region For DiET News

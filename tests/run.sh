@@ -44,6 +44,8 @@ check "front-end type" "$diet" "$(get -d UserID=T1 -d Product=Diet -d bDynamicMe
 check "last updated date" "$diet" \
     "$(get -d UserID=T1 -d Product=Diet -d bDynamicMenuOnOff=1 -d nFrontEndType=1 -d nLastUpdatedDate=20260101)"
 check "user with no rows" "" "$(get -d UserID=NOBODY -d Product=Diet)"
+check "200 requests, 20 at a time, each get the rows" "200" "$(seq 200 | xargs -P 20 -I{} curl -s -G "$URL" \
+    -d UserID=T1 -d Product=Diet -d NewsSInterface=1 -o /dev/null -w '%{size_download}\n' | grep -cx "${#diet}")"
 
 # The same query as Base64 (type=1) and TripleDES with WAVE_API_KEY (type=2)
 q="run=$$$RANDOM&UserID=T1&NewsSInterface=1&Product=TWS"
