@@ -251,13 +251,13 @@ public partial class FrontEnd_OdinSingleInterfaceConfig : System.Web.UI.Page
         {
             try
             {
-                string _nType = System.Convert.ToString(Request.QueryString["type"]);
+                string _nType = Request.QueryString["type"];
 
                 if (_nType == "1" || _nType == "2")
                 {
                     if (Request.QueryString["enct"] != null)
                     {
-                        string qValues = System.Convert.ToString(Request.QueryString["enct"]);
+                        string qValues = Request.QueryString["enct"];
 
                         if (_nType == "1")
                         {
@@ -368,11 +368,11 @@ public partial class FrontEnd_OdinSingleInterfaceConfig : System.Web.UI.Page
                 {
                     dsRes = _Database.ExecuteDataSet("stp_GetDietOdinConfiguration", UserID);
                 }
-                else if (bDynamicMenuOnOff == "1" && System.Convert.ToString(nFrontEndType) == "")
+                else if (bDynamicMenuOnOff == "1" && nFrontEndType == "")
                 {
                     dsRes = _Database.ExecuteDataSet("stp_GetDietOdinConfiguration", UserID);
                 }
-                else if (System.Convert.ToString(nLastUpdatedDate) != "")
+                else if (nLastUpdatedDate != "")
                 {
                     dsRes = _Database.ExecuteDataSet("stp_GetDietOdinConfiguration",
                         UserID, GroupID, OCUserID, System.Convert.ToInt32(nFrontEndType),
@@ -380,7 +380,7 @@ public partial class FrontEnd_OdinSingleInterfaceConfig : System.Web.UI.Page
                 }
                 else
                 {
-                    if (System.Convert.ToString(nFrontEndType).Length == 0)
+                    if (nFrontEndType.Length == 0)
                     {
                         nFrontEndType = "0";
                     }
@@ -414,7 +414,7 @@ public partial class FrontEnd_OdinSingleInterfaceConfig : System.Web.UI.Page
                             dtNew.Rows[i][colSeqAry[j].Trim().ToString()] = dsRes.Tables[0].Rows[i][colSeqAry[j].Trim().ToString()];
                         }
                     }
-                    strRes = ProcessDataTable(dtNew, System.Convert.ToString(colsep), System.Convert.ToString(rowsep));
+                    strRes = ProcessDataTable(dtNew, colsep, rowsep);
                     Page.Response.Write(strRes);
                     return true;
                 }
