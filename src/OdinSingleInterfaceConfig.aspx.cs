@@ -356,7 +356,7 @@ public partial class FrontEnd_OdinSingleInterfaceConfig : System.Web.UI.Page
                 {
                     for (int i = 0; i < colSeqAry.Length; i++)
                     {
-                        dtNew.Columns.Add(colSeqAry[i].Trim().ToString());
+                        dtNew.Columns.Add(colSeqAry[i].Trim());
                     }
                 }
 
@@ -396,22 +396,22 @@ public partial class FrontEnd_OdinSingleInterfaceConfig : System.Web.UI.Page
 
                         for (int j = 0; j < colSeqAry.Length; j++)
                         {
-                            if ("sDPAutoHold" == colSeqAry[j].Trim().ToString())
+                            if ("sDPAutoHold" == colSeqAry[j].Trim())
                             {
-                                if (dsRes.Tables[0].Rows[i][colSeqAry[j].Trim().ToString()].ToString().Length == 0)
+                                if (dsRes.Tables[0].Rows[i][colSeqAry[j].Trim()].ToString().Length == 0)
                                 {
-                                    dsRes.Tables[0].Rows[i][colSeqAry[j].Trim().ToString()] = "OFF";
+                                    dsRes.Tables[0].Rows[i][colSeqAry[j].Trim()] = "OFF";
                                 }
-                                else if (dsRes.Tables[0].Rows[i][colSeqAry[j].Trim().ToString()].ToString() == "MANUAL")
+                                else if (dsRes.Tables[0].Rows[i][colSeqAry[j].Trim()].ToString() == "MANUAL")
                                 {
-                                    dsRes.Tables[0].Rows[i][colSeqAry[j].Trim().ToString()] = "ON";
+                                    dsRes.Tables[0].Rows[i][colSeqAry[j].Trim()] = "ON";
                                 }
-                                else if (dsRes.Tables[0].Rows[i][colSeqAry[j].Trim().ToString()].ToString() == "ON")
+                                else if (dsRes.Tables[0].Rows[i][colSeqAry[j].Trim()].ToString() == "ON")
                                 {
-                                    dsRes.Tables[0].Rows[i][colSeqAry[j].Trim().ToString()] = "AUTO";
+                                    dsRes.Tables[0].Rows[i][colSeqAry[j].Trim()] = "AUTO";
                                 }
                             }
-                            dtNew.Rows[i][colSeqAry[j].Trim().ToString()] = dsRes.Tables[0].Rows[i][colSeqAry[j].Trim().ToString()];
+                            dtNew.Rows[i][colSeqAry[j].Trim()] = dsRes.Tables[0].Rows[i][colSeqAry[j].Trim()];
                         }
                     }
                     strRes = ProcessDataTable(dtNew, colsep, rowsep);
