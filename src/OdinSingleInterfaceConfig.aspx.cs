@@ -360,9 +360,7 @@ public partial class FrontEnd_OdinSingleInterfaceConfig : System.Web.UI.Page
                     }
                 }
 
-                Database _Database;
-                string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
-                _Database = DatabaseFactory.CreateDatabase(strConn, true);
+                Database _Database = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
 
                 if (bDynamicMenuOnOff == "0")
                 {
@@ -451,7 +449,7 @@ public partial class FrontEnd_OdinSingleInterfaceConfig : System.Web.UI.Page
                     sb.Append(dt.Rows[i][j].ToString()).Append(colsep);
                 }
             }
-            str = sb.ToString(0, sb.Length);
+            str = sb.ToString();
         }
         catch (Exception)
         {
